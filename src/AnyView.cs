@@ -34,7 +34,7 @@ namespace TaldeRia
         /// set texture and optional origin from a texture
         /// </summary>
         /// <param name="texture"></param>
-        public AnyView(Texture2D texture, Vector2? origin)//base class for drawable object
+        public AnyView(Texture2D texture, Vector2? origin = null)//base class for drawable object
         {
             Init(texture, origin);
         }

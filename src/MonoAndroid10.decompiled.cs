@@ -807,7 +807,7 @@ internal class Player : GameObject, IConsumer
 	{
 		// Hits from a non-alive enemy are ignored. The player strikes back before taking the
 		// enemy's damage.
-		if (enemy.State == EnemySate.Alive)
+		if (enemy.State == Enemy.EnemyState.Alive)
 		{
 			PunchBack(enemy);
 			if (!IsInvulnerable)

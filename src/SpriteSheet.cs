@@ -80,12 +80,12 @@ namespace TaldeRia
         }
 
 
-        public SpriteSheet(Texture2D texture, float frameTime, bool isLooping, int columnCount, int rowCount, Point origin)
+        public SpriteSheet(Texture2D texture, float frameTime, bool loop, int columnCount, int rowCount, Point origin)
         {
             this.texture = texture;
             this.frameTime = frameTime;
             this.effectiveFrameTime = this.frameTime;
-            this.isLooping = isLooping;
+            this.isLooping = loop;
 
             this.columnCount = columnCount;
             this.rowCount = rowCount;
