@@ -426,10 +426,10 @@ namespace TaldeRia
 					tiles [x, y].startX = x;
 					tiles [x, y].startY = y;
 					var	tile = tiles [x, y];
-					// Fills columns x+1 to x+h-1 of rows y to y+v-1. A multi-cell tile must fit
+					// Fills columns x to x+h-1 of rows y to y+v-1. A multi-cell tile must fit
 					// inside the map, or the indexing throws.
 					for (int tmpY = y; tmpY <= y+ tile.v - 1; ++tmpY) {
-						for (int tmpX = x+1; tmpX <= x + tile.h-1; ++tmpX) {
+						for (int tmpX = x; tmpX <= x + tile.h-1; ++tmpX) {
 							tiles [tmpX, tmpY] = tile;
 						}
 					}
