@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 
 namespace TaldeRia
@@ -32,6 +33,7 @@ namespace TaldeRia
         protected Vector2 pos;
         protected SpriteFont menuFont;
         Texture2D background;
+        MouseState previousMouseState;
 
         public void SetPos(Vector2 pos)
         {
@@ -53,17 +55,27 @@ namespace TaldeRia
         }
 
         /// <summary>
-        /// A touch press inside an item runs that item's action; one action a press.
+        /// A touch press inside an item runs that item's action; one action a press. Where there
+        /// is a mouse, a click is a touch too.
         /// </summary>
         public void Update()
         {
+            var presses = new List<Vector2>();
             foreach (TouchLocation tl in TouchPanel.GetState())
             {
-                if (tl.State != TouchLocationState.Pressed)
-                    continue;
+                if (tl.State == TouchLocationState.Pressed)
+                    presses.Add(tl.Position);
+            }
+            MouseState mouseState = Mouse.GetState();
+            if (mouseState.LeftButton == ButtonState.Pressed && previousMouseState.LeftButton == ButtonState.Released)
+                presses.Add(mouseState.Position.ToVector2());
+            previousMouseState = mouseState;
+
+            foreach (var press in presses)
+            {
                 foreach (var item in items)
                 {
-                    if (item.Area.Contains(tl.Position - pos))
+                    if (item.Area.Contains(press - pos))
                     {
                         item.Action();
                         return;
