@@ -3,6 +3,7 @@ using Android.Content;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Input.Touch;
 
 namespace TaldeRia
 {
@@ -37,6 +38,8 @@ namespace TaldeRia
                 SetViewport(Window.ClientBounds.Width, Window.ClientBounds.Height);
                 UI.OnWindowSizeChanged();
             };
+            // A mouse click reaches the menu as a touch.
+            TouchPanel.EnableMouseTouchPoint = true;
         }
 
         static void SetViewport(int width, int height)
@@ -87,12 +90,13 @@ namespace TaldeRia
             {
                 UpdateDesignMode();
                 level.Update(gameTime);
+                // The tally runs a timed level's clock down to zero too, so passing comes first.
                 if (level.Player.IsDead)
                     level.StartNewLife();
-                else if (level.LevelTimedOut)
-                    LoadLevel(levelIndex);
                 else if (level.LevelPassedAnimationFinished)
                     OnLevelPassed();
+                else if (level.LevelTimedOut)
+                    LoadLevel(levelIndex);
             }
             previousKeyboardState = Global.currentKeyboardState;
             base.Update(gameTime);
