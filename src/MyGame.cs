@@ -3,7 +3,6 @@ using Android.Content;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Input.Touch;
 
 namespace TaldeRia
 {
@@ -38,8 +37,6 @@ namespace TaldeRia
                 SetViewport(Window.ClientBounds.Width, Window.ClientBounds.Height);
                 UI.OnWindowSizeChanged();
             };
-            // A mouse click reaches the menu as a touch.
-            TouchPanel.EnableMouseTouchPoint = true;
         }
 
         static void SetViewport(int width, int height)
