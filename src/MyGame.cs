@@ -66,10 +66,16 @@ namespace TaldeRia
             levelIndex = index;
             level = new Level(Services, "Content/Levels/", index, "normal");
             if (designMode)
-            {
-                level.SetDesignMode(true);
-                level.Player.ghostMode = true;
-            }
+                ApplyDesignMode();
+        }
+
+        /// <summary>
+        /// Design mode and the player's ghost mode go on and off together.
+        /// </summary>
+        void ApplyDesignMode()
+        {
+            level.SetDesignMode(designMode);
+            level.Player.ghostMode = designMode;
         }
 
         protected override void Update(GameTime gameTime)
@@ -113,8 +119,7 @@ namespace TaldeRia
             if (WasPressed(Keys.F2))
             {
                 designMode = !designMode;
-                level.SetDesignMode(designMode);
-                level.Player.ghostMode = designMode;
+                ApplyDesignMode();
             }
             else if (designMode && WasPressed(Keys.F5))
             {
