@@ -80,8 +80,8 @@ namespace TaldeRia
                 return;
 
             // Keeps the same relative progress across sheets: frame 6 of 8 moved to a 4-frame
-            // sheet gives round(6*4/8) = 3.
-            int newFrameIDx = (int)Math.Round((float)FrameIndex*new_sprite_sheet.FrameCount/spriteSheet.FrameCount);
+            // sheet gives round(6*4/8) = 3. Rounding up past the last frame keeps the last.
+            int newFrameIDx = Math.Min((int)Math.Round((float)FrameIndex*new_sprite_sheet.FrameCount/spriteSheet.FrameCount), new_sprite_sheet.FrameCount - 1);
 
             spriteSheet = new_sprite_sheet;
             frameIndex = newFrameIDx;

@@ -177,8 +177,9 @@ namespace TaldeRia
 
 
                 // Fires once the attack reaches frame 5; Shot clears readyToShot, which is set
-                // again only when the attack animation is not playing or has finished.
-                if (readyToShot && sprite.FrameIndex >= shootAtFrame)
+                // again only when the attack animation is not playing or has finished, ready for
+                // the next attack.
+                if (readyToShot && sprite.FrameIndex >= shootAtFrame && !sprite.IsFinished)
                     this.Shot();
 
                 if (sprite.IsFinished)// there is anime animation, but defenitely finished

@@ -32,9 +32,9 @@ namespace TaldeRia
             Vector2 between = Center - clampedCircleCenter;
             float squaredLength = between.LengthSquared();
 
-            // A centre lying inside or on the rectangle gives zero distance and so counts as no
+            // A centre lying inside or on the rectangle gives zero distance and so counts as a
             // hit.
-            return squaredLength > 0 && squaredLength < Radius * Radius;
+            return squaredLength < Radius * Radius;
         }
     }
 }

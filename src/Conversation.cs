@@ -89,6 +89,7 @@ namespace TaldeRia
         {
             Finished = false;
             idx = 0;
+            time = 0;
         }
 
         /// <summary>

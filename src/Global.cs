@@ -50,7 +50,7 @@ namespace TaldeRia
         {
             try
             {
-                IsolatedStorageFile isolatedStorage = IsolatedStorageFile.GetUserStoreForApplication();
+                using IsolatedStorageFile isolatedStorage = IsolatedStorageFile.GetUserStoreForApplication();
                 using (var writer = new StreamWriter(new IsolatedStorageFileStream("test.txt", FileMode.Create, isolatedStorage)))
                     writer.Write(text);
                 using (var reader = new StreamReader(new IsolatedStorageFileStream("test.txt", FileMode.Open, isolatedStorage)))

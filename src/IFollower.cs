@@ -50,14 +50,15 @@ namespace TaldeRia
             float forwardV = Velocity.Length() + dV;
             Vector2 path = new Vector2(Consumer.Position.X - Position.X, Consumer.Position.Y - Position.Y);
             Vector2 dirV = path;
-            // Normalizing a zero path gives NaN, so a follower sitting exactly on the target ends
-            // up with a NaN velocity.
-            dirV.Normalize();
+            // A zero path, a follower sitting exactly on the target, has no direction: normalizing
+            // it would give NaN.
+            if (path != Vector2.Zero)
+                dirV.Normalize();
             Velocity = dirV * forwardV;
             Vector2 newPosition = Position + Velocity * elapsed;
             var deltaPath = new Vector2(Consumer.Position.X - newPosition.X, Consumer.Position.Y - newPosition.Y);
-            // Check if the object reached target
-            if (deltaPath.Length() > path.Length())
+            // Check if the object reached target, or sits on it already
+            if (path == Vector2.Zero || deltaPath.Length() > path.Length())
             {
                 Accepted = Consumer.Accept(this);
             }

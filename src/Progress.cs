@@ -35,15 +35,15 @@ namespace TaldeRia
         public void Draw(SpriteBatch spriteBatch, Vector2 centerPosition)
         {
             // left in (0, 1] picks one of ten frames: 1.0 gives index 9, 0.35 gives ceil(3.5)-1 =
-            // 3. A value of 0 gives -1, and a negative index yields a negative source X.
-            int index = (int)(System.Math.Ceiling(left*10f))-1;
+            // 3. A value of 0 or less shows the first frame too.
+            int index = System.Math.Max(0, (int)(System.Math.Ceiling(left*10f))-1);
             // The row is index / 10, which always comes out as 0 with a single row of ten frames.
             Rectangle srcRect = new Rectangle(index % ColumnCount * FrameWidth, (int)(System.Math.Floor((double)(index / 10f))) * FrameHeight, FrameWidth, FrameHeight);
             spriteBatch.Draw(texture, centerPosition, srcRect, Color.White);
         }
 
         /// <summary>
-        /// Stores the fraction without clamping; Draw expects it in (0, 1].
+        /// Stores the fraction without clamping; Draw expects it in [0, 1].
         /// </summary>
         public void Set(float left)
         {

@@ -40,8 +40,8 @@ namespace TaldeRia
                     TotalScore = new Score { MaxPoints = 0, Artifacts = new List<long>(), PointsPerLevel = new List<long>() }
                 };
 
-                IsolatedStorageFile isolatedStorage = IsolatedStorageFile.GetUserStoreForApplication();
-                IsolatedStorageFile.GetUserStoreForDomain();
+                using IsolatedStorageFile isolatedStorage = IsolatedStorageFile.GetUserStoreForApplication();
+                IsolatedStorageFile.GetUserStoreForDomain().Dispose();
 
                 // FileMode.Open throws when no save exists; the catch then returns the defaults
                 // above.
@@ -108,8 +108,8 @@ namespace TaldeRia
         {
             try
             {
-                IsolatedStorageFile isolatedStorage = IsolatedStorageFile.GetUserStoreForApplication();
-                IsolatedStorageFile.GetUserStoreForDomain();
+                using IsolatedStorageFile isolatedStorage = IsolatedStorageFile.GetUserStoreForApplication();
+                IsolatedStorageFile.GetUserStoreForDomain().Dispose();
 
                 // Isolated storage needs the folder before a file inside it can be created.
                 if (!isolatedStorage.DirectoryExists("DataFolder"))

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -140,6 +141,30 @@ namespace TaldeRia.Tests
         }
 
         [Fact]
+        public void EachBossAttackFiresOneShot()
+        {
+            Level level = Load("bossshots", 4, BossMap());
+            var boss = (Bossa)Enemies(level)[0];
+            var shots = new HashSet<Shot>();
+            var enemyShots = Play.Get<List<Shot>>(level, "enemy_shots");
+            var attack = typeof(Bossa).GetMethod("AttackPlayer", BindingFlags.NonPublic | BindingFlags.Instance);
+            // The first attack, then the next once the 3,000 ms pause is over, counted in whole
+            // milliseconds a frame.
+            for (int n = 1; n <= 2; n++)
+            {
+                attack.Invoke(boss, null);
+                Assert.True(boss.IsAttackingNow);
+                while (boss.IsAttackingNow)
+                {
+                    Frame(level);
+                    shots.UnionWith(enemyShots);
+                }
+                Assert.Equal(n, shots.Count);
+                Play.Run(level, 3.2);
+            }
+        }
+
+        [Fact]
         public void CannonFiresAfterItsPauseAndRidesThePlatform()
         {
             Level level = Play.NewLevel(game, 2);
@@ -219,6 +244,30 @@ namespace TaldeRia.Tests
             Assert.Equal(700f, xs.Max());
             Assert.Equal(400f, xs.Skip(atEnd).Min());
             Assert.True(xs.Last() > 400f && xs.Last() < 700f);
+        }
+
+        [Fact]
+        public void APunchCircleHitsARectangleItReachesOrLiesIn()
+        {
+            var rectangle = new Rectangle(100, 100, 50, 50);
+            Assert.True(new Circle(new Vector2(125, 125), 10).Intersects(rectangle));
+            Assert.True(new Circle(new Vector2(95, 125), 10).Intersects(rectangle));
+            Assert.False(new Circle(new Vector2(85, 125), 10).Intersects(rectangle));
+        }
+
+        [Fact]
+        public void SwitchingSheetsKeepsTheFrameInsideTheNewSheet()
+        {
+            using (var texture = new Texture2D(game.GraphicsDevice, 8, 1))
+            {
+                var player = new AnimationPlayer();
+                player.PlayAnimation(new SpriteSheet(texture, 0.1f, false, 8, 1, Point.Zero));
+                player.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1)));
+                Assert.Equal(7, player.FrameIndex);
+                // Frame 7 of 8 is seven eighths through: the last of four frames.
+                player.SwitchAnimation(new SpriteSheet(texture, 0.1f, false, 4, 1, Point.Zero));
+                Assert.Equal(3, player.FrameIndex);
+            }
         }
 
         // The boss on a three-cell island, the player 1,700 px away at the exit.
