@@ -93,7 +93,7 @@ internal class Player : GameObject, IConsumer
 
 	protected const float maxHealth = 1001f;
 
-	protected float health = 1001f;
+	protected float health = maxHealth;
 
 	public bool IsInvulnerable { get; private set; }
 
@@ -109,7 +109,7 @@ internal class Player : GameObject, IConsumer
 
 	private const float DeadDragFactor = 0.8f;
 
-	private float MoveInAirAcceleration = 14000f;
+	private float MoveInAirAcceleration = InitialMoveInAirAcceleration;
 
 	private float MaxMoveSpeed = 400f;
 
@@ -134,7 +134,7 @@ internal class Player : GameObject, IConsumer
 		// Damage is the kinetic energy m·v²/2. Example: mass 50 at speed (10,0) gives 2500, more
 		// than the full 1001 health.
 		float num = objectSpeed.LengthSquared() * (float)objectMass / 2f;
-		float num2 = (float)objectMass / 50f;
+		float num2 = (float)objectMass / Mass;
 		float num3 = 40f;
 		// Knockback is the object's speed times 40 times its mass relative to the player's 50.
 		// Mass 50 at (10,0) adds (400,0). It applies even while invulnerable.
@@ -186,7 +186,7 @@ internal class Player : GameObject, IConsumer
 			isOnGround = value;
 			if (isOnGround)
 			{
-				MoveInAirAcceleration = 14000f;
+				MoveInAirAcceleration = InitialMoveInAirAcceleration;
 			}
 		}
 	}
@@ -310,7 +310,7 @@ internal class Player : GameObject, IConsumer
 		}
 		if (IsAttackingNow)
 		{
-			timeTillNextAttack = 700;
+			timeTillNextAttack = TimeBetweenAttacks;
 			// Allows one shot per cycle: readyToShot re-arms when the attack animation starts or
 			// restarts after finishing.
 			if (!IsPlayingAttackAnimeNow())
@@ -331,7 +331,7 @@ internal class Player : GameObject, IConsumer
 				sprite.PlayAnimation((movement != 0f) ? attackRunningAnimation : attackAnimation, 0.0);
 			}
 			// The shot fires on frame 6 or later.
-			if (readyToShot && sprite.FrameIndex >= 6)
+			if (readyToShot && sprite.FrameIndex >= shootAtFrame)
 			{
 				Shot();
 			}
@@ -419,7 +419,7 @@ internal class Player : GameObject, IConsumer
 			isAlive = true;
 			SetCurrentAnimation(idleAnimation);
 			deadlyTileCoord = Point.Zero;
-			SetHealth(1001f);
+			SetHealth(maxHealth);
 		}
 	}
 
@@ -457,7 +457,7 @@ internal class Player : GameObject, IConsumer
 	private void GetInput(GameTime gameTime)
 	{
 		UI.GetInput();
-		movement = Global.currentGamePadState.ThumbSticks.Left.X * 1f;
+		movement = Global.currentGamePadState.ThumbSticks.Left.X * MoveStickScale;
 		// Stick dead zone of 0.5. The digital inputs below override the stick with a full ±1.
 		if (Math.Abs(movement) < 0.5f)
 		{
@@ -479,7 +479,7 @@ internal class Player : GameObject, IConsumer
 		{
 			StopAttack();
 		}
-		isJumping = Global.currentGamePadState.IsButtonDown(Buttons.A) || Global.currentKeyboardState.IsKeyDown(Keys.Space) || Global.currentKeyboardState.IsKeyDown(Keys.Up) || Global.currentKeyboardState.IsKeyDown(Keys.W) || UI.Jump;
+		isJumping = Global.currentGamePadState.IsButtonDown(JumpButton) || Global.currentKeyboardState.IsKeyDown(Keys.Space) || Global.currentKeyboardState.IsKeyDown(Keys.Up) || Global.currentKeyboardState.IsKeyDown(Keys.W) || UI.Jump;
 		// Facing is kept when there is no horizontal input.
 		if (movement > 0f)
 		{
@@ -507,7 +507,7 @@ internal class Player : GameObject, IConsumer
 		{
 			if (!wasJumping && IsOnGround)
 			{
-				MoveInAirAcceleration = 14000f;
+				MoveInAirAcceleration = InitialMoveInAirAcceleration;
 			}
 			// A jump starts only on the first pressed frame while on the ground, and a running
 			// jumpTime carries it on in the air. After 0.4 s jumpTime resets, and wasJumping
@@ -517,12 +517,12 @@ internal class Player : GameObject, IConsumer
 				jumpTime += (float)gameTime.ElapsedGameTime.TotalSeconds;
 				SetCurrentAnimation(jumpAnimation);
 			}
-			if (0f < jumpTime && jumpTime <= 0.4f)
+			if (0f < jumpTime && jumpTime <= MaxJumpTime)
 			{
 				// Launch speed falls from -4000 toward 0 over 0.4 s. Example at scale 1 and
 				// jumpTime 0.2: -4000 * (1 - 0.5^0.14) ≈ -370. This overrides the ±600 clamp
 				// applied before DoJump, so upward speed can exceed 600.
-				velocityY = -4000f * (1f - (float)Math.Pow(jumpTime / 0.4f, (double)(0.14f / Global.CurrentCharacterScale)));
+				velocityY = JumpLaunchVelocity * (1f - (float)Math.Pow(jumpTime / MaxJumpTime, JumpControlPower / Global.CurrentCharacterScale));
 			}
 			else
 			{
@@ -543,10 +543,10 @@ internal class Player : GameObject, IConsumer
 		// Tiles are 25 px. Rows are counted up from the viewport bottom and then flipped to the
 		// level's row index. Example: viewport 480, Top 160 and Bottom 300 give rows Height-13 to
 		// Height-8, scanned top to bottom.
-		int num = (int)Math.Floor((float)boundingRectangle.Left / 25f);
-		int num2 = (int)Math.Ceiling((float)boundingRectangle.Right / 25f) - 1;
-		int num3 = (int)Math.Floor((float)(Global.ViewportHeight - boundingRectangle.Top) / 25f);
-		int num4 = (int)Math.Ceiling((float)(Global.ViewportHeight - boundingRectangle.Bottom) / 25f) - 1;
+		int num = (int)Math.Floor((float)boundingRectangle.Left / Tile.Width);
+		int num2 = (int)Math.Ceiling((float)boundingRectangle.Right / Tile.Width) - 1;
+		int num3 = (int)Math.Floor((float)(Global.ViewportHeight - boundingRectangle.Top) / Tile.Height);
+		int num4 = (int)Math.Ceiling((float)(Global.ViewportHeight - boundingRectangle.Bottom) / Tile.Height) - 1;
 		num3 = level.Height - 1 - num3;
 		num4 = level.Height - 1 - num4;
 		// Cleared before the scan. Only a landing from above this frame sets it again.
@@ -714,14 +714,14 @@ internal class Player : GameObject, IConsumer
 	{
 		Vector2 vector = where;
 		primitiveBatch.Begin(PrimitiveType.LineList);
-		primitiveBatch.AddVertex(vector + new Vector2(0f, -15f), Color.White);
-		primitiveBatch.AddVertex(vector + new Vector2(-10f, 15f), Color.White);
-		primitiveBatch.AddVertex(vector + new Vector2(-10f, 15f), Color.White);
-		primitiveBatch.AddVertex(vector + new Vector2(0f, 10f), Color.White);
-		primitiveBatch.AddVertex(vector + new Vector2(0f, 10f), Color.White);
-		primitiveBatch.AddVertex(vector + new Vector2(10f, 15f), Color.White);
-		primitiveBatch.AddVertex(vector + new Vector2(10f, 15f), Color.White);
-		primitiveBatch.AddVertex(vector + new Vector2(0f, -15f), Color.White);
+		primitiveBatch.AddVertex(vector + new Vector2(0f, -ShipSizeY), Color.White);
+		primitiveBatch.AddVertex(vector + new Vector2(-ShipSizeX, ShipSizeY), Color.White);
+		primitiveBatch.AddVertex(vector + new Vector2(-ShipSizeX, ShipSizeY), Color.White);
+		primitiveBatch.AddVertex(vector + new Vector2(0f, ShipSizeY - ShipCutoutSize), Color.White);
+		primitiveBatch.AddVertex(vector + new Vector2(0f, ShipSizeY - ShipCutoutSize), Color.White);
+		primitiveBatch.AddVertex(vector + new Vector2(ShipSizeX, ShipSizeY), Color.White);
+		primitiveBatch.AddVertex(vector + new Vector2(ShipSizeX, ShipSizeY), Color.White);
+		primitiveBatch.AddVertex(vector + new Vector2(0f, -ShipSizeY), Color.White);
 		primitiveBatch.End();
 	}
 
@@ -729,7 +729,7 @@ internal class Player : GameObject, IConsumer
 	{
 		// Health is floored at 0, and the bar shows health / 1001. Example: 500.5 shows half.
 		health = ((v < 0f) ? 0f : v);
-		float num2 = health / 1001f;
+		float num2 = health / maxHealth;
 		healthProgress.Set(num2);
 		if (health <= 0f)
 		{
@@ -770,38 +770,38 @@ internal class Player : GameObject, IConsumer
 		Vector2 vector = Position;
 		if (IsOnGround)
 		{
-			velocity.X += movement * 14000f * num;
+			velocity.X += movement * MoveAcceleration * num;
 		}
 		else
 		{
-			MoveInAirAcceleration -= 14000f * num * 2f;
+			MoveInAirAcceleration -= InitialMoveInAirAcceleration * num * 2f;
 			if (MoveInAirAcceleration < 2000f)
 			{
 				MoveInAirAcceleration = 2000f;
 			}
 			velocity.X += movement * MoveInAirAcceleration * num;
 		}
-		float newSpeedScale = Math.Abs(movement) / 1f;
+		float newSpeedScale = Math.Abs(movement) / max_movement_value;
 		runAnimation.ScaleFrameTime(newSpeedScale);
-		velocity.Y = MathHelper.Clamp(velocity.Y + 3500f * num, -600f, 600f);
+		velocity.Y = MathHelper.Clamp(velocity.Y + GravityAcceleration * num, -MaxFallSpeed, MaxFallSpeed);
 		velocity.Y = DoJump(velocity.Y, gameTime);
 		if (!IsAlive)
 		{
-			velocity.X *= 0.8f;
+			velocity.X *= DeadDragFactor;
 		}
 		else if (platform != null)
 		{
 			// Drag factors are applied once per update, independent of elapsed time. Dead uses
 			// 0.8, platform 0.5, ground 0.58, air 0.9888.
-			velocity.X *= 0.5f;
+			velocity.X *= PlatformDragFactor;
 		}
 		else if (IsOnGround)
 		{
-			velocity.X *= 0.58f;
+			velocity.X *= GroundDragFactor;
 		}
 		else
 		{
-			velocity.X *= 0.9888f;
+			velocity.X *= AirDragFactor;
 		}
 		// Speed is capped only while alive, so knockback on a dead body is not limited.
 		if (IsAlive)
