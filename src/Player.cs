@@ -133,16 +133,16 @@ internal class Player : GameObject, IConsumer
 	{
 		// Damage is the kinetic energy m·v²/2. Example: mass 50 at speed (10,0) gives 2500, more
 		// than the full 1001 health.
-		float num = objectSpeed.LengthSquared() * (float)objectMass / 2f;
-		float num2 = (float)objectMass / Mass;
-		float num3 = 40f;
+		float damage = objectSpeed.LengthSquared() * objectMass / 2f;
+		float massRatio = (float)objectMass / Mass;
+		float knockbackScale = 40f;
 		// Knockback is the object's speed times 40 times its mass relative to the player's 50.
 		// Mass 50 at (10,0) adds (400,0). It applies even while invulnerable.
-		Vector2 vector = objectSpeed * num3 * num2;
-		velocity += vector;
+		Vector2 knockback = objectSpeed * knockbackScale * massRatio;
+		velocity += knockback;
 		if (!IsInvulnerable)
 		{
-			SetHealth(health - num);
+			SetHealth(health - damage);
 		}
 	}
 
@@ -246,7 +246,7 @@ internal class Player : GameObject, IConsumer
 		// The muzzle is raised by the frame height minus 50 and pushed 100 ahead in the facing
 		// direction, both scaled.
 		position.Y -= (sprite.spriteSheet.FrameHeight - 50) * Global.CurrentCharacterScale;
-		position.X += (float)((int)direction * 100) * Global.CurrentCharacterScale;
+		position.X += (int)direction * 100 * Global.CurrentCharacterScale;
 		level.AddPlayerShot(new Shot(level, shotTexture, position, direction, 1200f, 1, this));
 		readyToShot = false;
 		bumSound.Play();
@@ -275,7 +275,7 @@ internal class Player : GameObject, IConsumer
 
 	internal void ForceIdleAnimation()
 	{
-		sprite.PlayAnimation(idleAnimation, 0.0);
+		sprite.PlayAnimation(idleAnimation);
 	}
 
 	private void SetCurrentAnimation(SpriteSheet anime)
@@ -283,7 +283,7 @@ internal class Player : GameObject, IConsumer
 		// Run, idle and jump animations cannot replace an attack or jump kick in progress.
 		if (!IsAttackingNow && !IsJumpKickingNow)
 		{
-			sprite.PlayAnimation(anime, 0.0);
+			sprite.PlayAnimation(anime);
 		}
 	}
 
@@ -293,12 +293,12 @@ internal class Player : GameObject, IConsumer
 
 	private bool IsPlayingAttackAnimeNow()
 	{
-		return (object)sprite.spriteSheet == attackAnimation || (object)sprite.spriteSheet == attackRunningAnimation;
+		return sprite.spriteSheet == attackAnimation || sprite.spriteSheet == attackRunningAnimation;
 	}
 
 	private bool IsPlayingJumpKickAnimeNow()
 	{
-		return (object)sprite.spriteSheet == jumpKickAnimation;
+		return sprite.spriteSheet == jumpKickAnimation;
 	}
 
 	private void DoPunch(GameTime gameTime)
@@ -328,7 +328,7 @@ internal class Player : GameObject, IConsumer
 			}
 			else
 			{
-				sprite.PlayAnimation((movement != 0f) ? attackRunningAnimation : attackAnimation, 0.0);
+				sprite.PlayAnimation((movement != 0f) ? attackRunningAnimation : attackAnimation);
 			}
 			// The shot fires on frame 6 or later.
 			if (readyToShot && sprite.FrameIndex >= shootAtFrame)
@@ -543,17 +543,17 @@ internal class Player : GameObject, IConsumer
 		// Tiles are 25 px. Rows are counted up from the viewport bottom and then flipped to the
 		// level's row index. Example: viewport 480, Top 160 and Bottom 300 give rows Height-13 to
 		// Height-8, scanned top to bottom.
-		int num = (int)Math.Floor((float)boundingRectangle.Left / Tile.Width);
-		int num2 = (int)Math.Ceiling((float)boundingRectangle.Right / Tile.Width) - 1;
-		int num3 = (int)Math.Floor((float)(Global.ViewportHeight - boundingRectangle.Top) / Tile.Height);
-		int num4 = (int)Math.Ceiling((float)(Global.ViewportHeight - boundingRectangle.Bottom) / Tile.Height) - 1;
-		num3 = level.Height - 1 - num3;
-		num4 = level.Height - 1 - num4;
+		int leftColumn = (int)Math.Floor((float)boundingRectangle.Left / Tile.Width);
+		int rightColumn = (int)Math.Ceiling((float)boundingRectangle.Right / Tile.Width) - 1;
+		int topRow = (int)Math.Floor((float)(Global.ViewportHeight - boundingRectangle.Top) / Tile.Height);
+		int bottomRow = (int)Math.Ceiling((float)(Global.ViewportHeight - boundingRectangle.Bottom) / Tile.Height) - 1;
+		topRow = level.Height - 1 - topRow;
+		bottomRow = level.Height - 1 - bottomRow;
 		// Cleared before the scan. Only a landing from above this frame sets it again.
 		IsOnGround = false;
-		for (int i = num3; i <= num4; i++)
+		for (int i = topRow; i <= bottomRow; i++)
 		{
-			for (int j = num; j <= num2; j++)
+			for (int j = leftColumn; j <= rightColumn; j++)
 			{
 				TileCollision collision = level.GetCollision(j, i);
 				// A dead body ignores everything except Impassable tiles, so it drops through
@@ -569,17 +569,17 @@ internal class Player : GameObject, IConsumer
 					continue;
 				}
 				Rectangle bounds = level.GetBounds(j, i);
-				Vector2 intersectionDepth = global::TaldeRia.RectangleExtensions.GetIntersectionDepth(boundingRectangle, bounds);
+				Vector2 intersectionDepth = boundingRectangle.GetIntersectionDepth(bounds);
 				if (intersectionDepth != Vector2.Zero)
 				{
-					float num5 = Math.Abs(intersectionDepth.X);
-					float num6 = Math.Abs(intersectionDepth.Y);
+					float absDepthX = Math.Abs(intersectionDepth.X);
+					float absDepthY = Math.Abs(intersectionDepth.Y);
 					// Resolve along the shallower axis. Platform tiles always resolve vertically,
 					// and they only push when the previous bottom was at or above the tile top,
 					// which makes them one-way.
-					if (num6 < num5 || collision == TileCollision.Platform)
+					if (absDepthY < absDepthX || collision == TileCollision.Platform)
 					{
-						if (previousBottom <= (float)bounds.Top)
+						if (previousBottom <= bounds.Top)
 						{
 							IsOnGround = true;
 						}
@@ -624,12 +624,12 @@ internal class Player : GameObject, IConsumer
 		{
 			if (platform != null)
 			{
-				Rectangle boundingRectangle2 = platform.BoundingRectangle;
+				Rectangle platformRectangle = platform.BoundingRectangle;
 				// While riding, the feet snap to the platform top. The ride ends as soon as the
 				// rectangles stop overlapping.
-				if (boundingRectangle.Intersects(boundingRectangle2))
+				if (boundingRectangle.Intersects(platformRectangle))
 				{
-					Position = new Vector2(Position.X, boundingRectangle2.Top);
+					Position = new Vector2(Position.X, platformRectangle.Top);
 				}
 				else
 				{
@@ -641,12 +641,12 @@ internal class Player : GameObject, IConsumer
 				Platform collidingPlatform = level.GetCollidingPlatform();
 				if (collidingPlatform != null)
 				{
-					Rectangle boundingRectangle3 = collidingPlatform.BoundingRectangle;
+					Rectangle collidingRectangle = collidingPlatform.BoundingRectangle;
 					// A platform is attached only while falling, with the player's top above the
 					// platform top and the feet inside the platform's vertical span.
-					if (velocity.Y > 0f && boundingRectangle.Top < boundingRectangle3.Top && global::TaldeRia.RectangleExtensions.GetIntersectionDepth(boundingRectangle, boundingRectangle3) != Vector2.Zero && boundingRectangle.Bottom >= boundingRectangle3.Top && boundingRectangle.Bottom <= boundingRectangle3.Bottom)
+					if (velocity.Y > 0f && boundingRectangle.Top < collidingRectangle.Top && boundingRectangle.GetIntersectionDepth(collidingRectangle) != Vector2.Zero && boundingRectangle.Bottom >= collidingRectangle.Top && boundingRectangle.Bottom <= collidingRectangle.Bottom)
 					{
-						Position = new Vector2(Position.X, boundingRectangle3.Top);
+						Position = new Vector2(Position.X, collidingRectangle.Top);
 						platform = collidingPlatform;
 					}
 				}
@@ -671,13 +671,13 @@ internal class Player : GameObject, IConsumer
 			{
 				fallSound.Play();
 			}
-			sprite.PlayAnimation(dieAnimation, 0.0);
+			sprite.PlayAnimation(dieAnimation);
 		}
 	}
 
 	public void OnReachedExit()
 	{
-		sprite.PlayAnimation(celebrateAnimation, 0.0);
+		sprite.PlayAnimation(celebrateAnimation);
 	}
 
 	public void Draw(GameTime gameTime, SpriteBatch spriteBatch, Vector2 cameraPosition)
@@ -685,9 +685,9 @@ internal class Player : GameObject, IConsumer
 		// The sprite is flipped when facing left. The health bar sits Size.Y + 50 above the feet,
 		// using the unscaled size.
 		sprite.Draw(spriteBatch, Position, (direction == FaceDirection.Right) ? SpriteEffects.None : SpriteEffects.FlipHorizontally);
-		Vector2 vector = Position;
-		vector.Y -= Size.Y + 50f;
-		healthProgress.Draw(spriteBatch, vector);
+		Vector2 healthBarPosition = Position;
+		healthBarPosition.Y -= Size.Y + 50f;
+		healthProgress.Draw(spriteBatch, healthBarPosition);
 		if (!IsAlive)
 		{
 			angel.Draw(spriteBatch);
@@ -712,16 +712,15 @@ internal class Player : GameObject, IConsumer
 
 	private void DrawBox(Vector2 where, SpriteBatch spriteBatch)
 	{
-		Vector2 vector = where;
 		primitiveBatch.Begin(PrimitiveType.LineList);
-		primitiveBatch.AddVertex(vector + new Vector2(0f, -ShipSizeY), Color.White);
-		primitiveBatch.AddVertex(vector + new Vector2(-ShipSizeX, ShipSizeY), Color.White);
-		primitiveBatch.AddVertex(vector + new Vector2(-ShipSizeX, ShipSizeY), Color.White);
-		primitiveBatch.AddVertex(vector + new Vector2(0f, ShipSizeY - ShipCutoutSize), Color.White);
-		primitiveBatch.AddVertex(vector + new Vector2(0f, ShipSizeY - ShipCutoutSize), Color.White);
-		primitiveBatch.AddVertex(vector + new Vector2(ShipSizeX, ShipSizeY), Color.White);
-		primitiveBatch.AddVertex(vector + new Vector2(ShipSizeX, ShipSizeY), Color.White);
-		primitiveBatch.AddVertex(vector + new Vector2(0f, -ShipSizeY), Color.White);
+		primitiveBatch.AddVertex(where + new Vector2(0f, -ShipSizeY), Color.White);
+		primitiveBatch.AddVertex(where + new Vector2(-ShipSizeX, ShipSizeY), Color.White);
+		primitiveBatch.AddVertex(where + new Vector2(-ShipSizeX, ShipSizeY), Color.White);
+		primitiveBatch.AddVertex(where + new Vector2(0f, ShipSizeY - ShipCutoutSize), Color.White);
+		primitiveBatch.AddVertex(where + new Vector2(0f, ShipSizeY - ShipCutoutSize), Color.White);
+		primitiveBatch.AddVertex(where + new Vector2(ShipSizeX, ShipSizeY), Color.White);
+		primitiveBatch.AddVertex(where + new Vector2(ShipSizeX, ShipSizeY), Color.White);
+		primitiveBatch.AddVertex(where + new Vector2(0f, -ShipSizeY), Color.White);
 		primitiveBatch.End();
 	}
 
@@ -729,8 +728,7 @@ internal class Player : GameObject, IConsumer
 	{
 		// Health is floored at 0, and the bar shows health / 1001. Example: 500.5 shows half.
 		health = ((v < 0f) ? 0f : v);
-		float num2 = health / maxHealth;
-		healthProgress.Set(num2);
+		healthProgress.Set(health / maxHealth);
 		if (health <= 0f)
 		{
 			OnKilled(null);
@@ -766,24 +764,24 @@ internal class Player : GameObject, IConsumer
 
 	public void ApplyPhysics(GameTime gameTime)
 	{
-		float num = (float)gameTime.ElapsedGameTime.TotalSeconds;
-		Vector2 vector = Position;
+		float elapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
+		Vector2 previousPosition = Position;
 		if (IsOnGround)
 		{
-			velocity.X += movement * MoveAcceleration * num;
+			velocity.X += movement * MoveAcceleration * elapsed;
 		}
 		else
 		{
-			MoveInAirAcceleration -= InitialMoveInAirAcceleration * num * 2f;
+			MoveInAirAcceleration -= InitialMoveInAirAcceleration * elapsed * 2f;
 			if (MoveInAirAcceleration < 2000f)
 			{
 				MoveInAirAcceleration = 2000f;
 			}
-			velocity.X += movement * MoveInAirAcceleration * num;
+			velocity.X += movement * MoveInAirAcceleration * elapsed;
 		}
 		float newSpeedScale = Math.Abs(movement) / max_movement_value;
 		runAnimation.ScaleFrameTime(newSpeedScale);
-		velocity.Y = MathHelper.Clamp(velocity.Y + GravityAcceleration * num, -MaxFallSpeed, MaxFallSpeed);
+		velocity.Y = MathHelper.Clamp(velocity.Y + GravityAcceleration * elapsed, -MaxFallSpeed, MaxFallSpeed);
 		velocity.Y = DoJump(velocity.Y, gameTime);
 		if (!IsAlive)
 		{
@@ -806,20 +804,20 @@ internal class Player : GameObject, IConsumer
 		// Speed is capped only while alive, so knockback on a dead body is not limited.
 		if (IsAlive)
 		{
-			velocity.X = MathHelper.Clamp(velocity.X, 0f - MaxMoveSpeed, MaxMoveSpeed);
+			velocity.X = MathHelper.Clamp(velocity.X, -MaxMoveSpeed, MaxMoveSpeed);
 		}
-		Vector2 vector2 = velocity;
+		Vector2 frameVelocity = velocity;
 		if (ghostMode && (Global.currentKeyboardState.IsKeyDown(Keys.LeftAlt) || Global.currentKeyboardState.IsKeyDown(Keys.RightAlt)))
 		{
-			vector2.X *= 3f;
+			frameVelocity.X *= 3f;
 		}
 		if (platform != null)
 		{
 			// Platform speed goes into this frame's displacement only, so it never builds up in
 			// the stored velocity.
-			vector2.X += platform.GetSpeed();
+			frameVelocity.X += platform.GetSpeed();
 		}
-		Position += vector2 * num;
+		Position += frameVelocity * elapsed;
 		// Whole-pixel positions let the checks at the end detect a blocked axis by exact equality.
 		Position = new Vector2((float)Math.Round(Position.X), (float)Math.Round(Position.Y));
 		Rectangle boundingRectangle = BoundingRectangle;
@@ -836,11 +834,11 @@ internal class Player : GameObject, IConsumer
 		HandleCollisions();
 		// No movement on an axis after collisions means it was blocked, so the stored speed on
 		// that axis is dropped.
-		if (Position.X == vector.X)
+		if (Position.X == previousPosition.X)
 		{
 			velocity.X = 0f;
 		}
-		if (Position.Y == vector.Y)
+		if (Position.Y == previousPosition.Y)
 		{
 			velocity.Y = 0f;
 		}
