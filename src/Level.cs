@@ -765,9 +765,9 @@ namespace TaldeRia
 			if (y >= Height)
 				y = Height - 1;
 			if(tiles[x,y]!=null)
-				return new Rectangle(tiles [x, y].startX * 25, Global.ViewportHeight - (Height - tiles [x, y].startY) * 25, 25*tiles[x,y].h,25*tiles[x,y].v);
+				return new Rectangle(tiles [x, y].startX * Tile.Width, Global.ViewportHeight - (Height - tiles [x, y].startY) * Tile.Height, Tile.Width*tiles[x,y].h,Tile.Height*tiles[x,y].v);
 			else
-				return new Rectangle(x * 25, Global.ViewportHeight - (Height - y) * 25, 25, 25);
+				return new Rectangle(x * Tile.Width, Global.ViewportHeight - (Height - y) * Tile.Height, Tile.Width, Tile.Height);
 		}
 
 		/// <summary>
@@ -777,8 +777,8 @@ namespace TaldeRia
 		/// </summary>
 		public Point GetTile(Vector2 pos)
 		{
-			int x = (int)Math.Floor(pos.X / 25.0);
-			int tmpy = (int)Math.Ceiling((Global.ViewportHeight - pos.Y) / 25.0);
+			int x = (int)Math.Floor(pos.X / (double)Tile.Width);
+			int tmpy = (int)Math.Ceiling((Global.ViewportHeight - pos.Y) / (double)Tile.Height);
 			int y = Height - tmpy;
 			return new Point(x, y);
 		}
@@ -790,10 +790,10 @@ namespace TaldeRia
 			get { return tiles.GetLength(1); }
 		}
 		public int WorldWidth {
-			get { return Width * 25; }
+			get { return Width * Tile.Width; }
 		}
 		public int WorldHeight {
-			get { return Height * 25; }
+			get { return Height * Tile.Height; }
 		}
 
 		public bool LevelPassedAnimationFinished {
@@ -843,7 +843,7 @@ namespace TaldeRia
 			}
 			{// remove shots that moved off screen
 				bool removedSomeShot;
-				Rectangle screenRect = new Rectangle(0, 0, Width * 25, Math.Max(Height * 25, Global.ViewportHeight));
+				Rectangle screenRect = new Rectangle(0, 0, Width * Tile.Width, Math.Max(Height * Tile.Height, Global.ViewportHeight));
 				// The scan restarts after each removal so indices stay valid. Shots above the map
 				// are never removed by this check.
 				do {
@@ -967,7 +967,7 @@ namespace TaldeRia
 			}
 			{
 				bool removedSomeShot;
-				Rectangle screenRect = new Rectangle(0, 0, Width * 25, Math.Max(Height * 25, Global.ViewportHeight));
+				Rectangle screenRect = new Rectangle(0, 0, Width * Tile.Width, Math.Max(Height * Tile.Height, Global.ViewportHeight));
 				do {
 					removedSomeShot = false;
 					for (int n = 0; n < enemy_shots.Count; ++n) {
@@ -1163,7 +1163,7 @@ namespace TaldeRia
 			} else if (Player.Position.X > b) {
 				h = Player.Position.X - b;
 			}
-			float maximumCameraPositionX = 25 * Width - viewport.Width;
+			float maximumCameraPositionX = Tile.Width * Width - viewport.Width;
 			cameraPosition.X = MathHelper.Clamp(cameraPosition.X + h, 0.0f, maximumCameraPositionX);
 			// When the player rises above twice their scaled height from the screen top, the
 			// camera follows. Example: size 138 at scale 0.5 and Y 50 gives a camera Y of 88. It
@@ -1180,8 +1180,8 @@ namespace TaldeRia
 		void DrawTiles(SpriteBatch spriteBatch)
 		{
 			// Calculate the visible range of tiles.
-			int left = (int)Math.Floor(cameraPosition.X / 25f);
-			int right = left + spriteBatch.GraphicsDevice.Viewport.Width / 25;
+			int left = (int)Math.Floor(cameraPosition.X / Tile.Width);
+			int right = left + spriteBatch.GraphicsDevice.Viewport.Width / Tile.Width;
 			left -= 5;
 			if (left < 0)
 				left = 0;
