@@ -843,7 +843,7 @@ namespace TaldeRia
 			}
 			{// remove shots that moved off screen
 				bool removedSomeShot;
-				Rectangle screenRect = new Rectangle(0, 0, Width * Tile.Width, Math.Max(Height * Tile.Height, Global.ViewportHeight));
+				Rectangle screenRect = new Rectangle(0, 0, WorldWidth, Math.Max(WorldHeight, Global.ViewportHeight));
 				// The scan restarts after each removal so indices stay valid. Shots above the map
 				// are never removed by this check.
 				do {
@@ -967,7 +967,7 @@ namespace TaldeRia
 			}
 			{
 				bool removedSomeShot;
-				Rectangle screenRect = new Rectangle(0, 0, Width * Tile.Width, Math.Max(Height * Tile.Height, Global.ViewportHeight));
+				Rectangle screenRect = new Rectangle(0, 0, WorldWidth, Math.Max(WorldHeight, Global.ViewportHeight));
 				do {
 					removedSomeShot = false;
 					for (int n = 0; n < enemy_shots.Count; ++n) {
@@ -1163,7 +1163,7 @@ namespace TaldeRia
 			} else if (Player.Position.X > b) {
 				h = Player.Position.X - b;
 			}
-			float maximumCameraPositionX = Tile.Width * Width - viewport.Width;
+			float maximumCameraPositionX = WorldWidth - viewport.Width;
 			cameraPosition.X = MathHelper.Clamp(cameraPosition.X + h, 0.0f, maximumCameraPositionX);
 			// When the player rises above twice their scaled height from the screen top, the
 			// camera follows. Example: size 138 at scale 0.5 and Y 50 gives a camera Y of 88. It
